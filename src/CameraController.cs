@@ -103,7 +103,7 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// The Menu state plays the ambient particles; any other state stops them.
+    /// The Playing state plays the ambient particles; any other state stops them.
     /// </summary>
     public void UpdateParticles()
     {
@@ -112,7 +112,7 @@ public class CameraController : MonoBehaviour
             return;
         }
 
-        if (SpinAceManager.GameState == GameState.Menu)
+        if (SpinAceManager.GameState == GameState.Playing)
         {
             for (int i = 0; i < playingParticles.Length; i++)
             {
@@ -180,7 +180,7 @@ public class CameraController : MonoBehaviour
 
         DirectionalLightUpdate();
 
-        // Update only moves the camera while the state is Menu.
+        // Update only moves the camera while the state is Playing.
         this.move = true;
     }
 
@@ -218,10 +218,10 @@ public class CameraController : MonoBehaviour
     {
         if (move)
         {
-            if (SpinAceManager.GameState == GameState.Menu)
+            if (SpinAceManager.GameState == GameState.Playing)
             {
-                // Drifts forward in the menu at the engine's speed multiplier, scaled by frame
-                // time.
+                // Follows the player forward during play at the engine's speed multiplier, scaled
+                // by frame time.
                 tr.localPosition += transform.forward * Time.deltaTime * SpinAceManager.GameEngine.SpeedMultiplier;
             }
         }

@@ -221,7 +221,7 @@ public class PlayerController : MonoBehaviour
 
     public void UpdateParticles()
     {
-        if (SpinAceManager.GameState == GameState.Play)
+        if (SpinAceManager.GameState == GameState.Playing)
         {
             if (playParticles.Length > 0)
             {
@@ -256,7 +256,7 @@ public class PlayerController : MonoBehaviour
 
         // Spin input also works during the countdown, so the player can line up before play
         // starts.
-        if ((SpinAceManager.GameState == GameState.Play || SpinAceManager.UIManager.IsCountdownRunning()))
+        if ((SpinAceManager.GameState == GameState.Playing || SpinAceManager.UIManager.IsCountdownRunning()))
         {
             if (SpinAceManager.GameEngine.SwipeControl)
             {
@@ -278,7 +278,7 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
-        if (SpinAceManager.GameState == GameState.Play)
+        if (SpinAceManager.GameState == GameState.Playing)
         {
             if (isLifting || isGrounding)
             {

@@ -28,7 +28,7 @@ public class PlayerTransparency : MonoBehaviour
         // The mesh is swapped only during play in Normal mode. It turns transparent once the
         // camera is nearer than transparentDistanceMax, and turns solid once the camera is farther
         // away.
-        if ((SpinAceManager.GameState == GameState.Play && SpinAceManager.GameMode == GameMode.Normal) && ((Vector3.Distance(tr.position, SpinAceManager.MainCamera.tr.position) > transparentDistanceMax && transparent == true) || Vector3.Distance(tr.position, SpinAceManager.MainCamera.tr.position) < transparentDistanceMax && transparent == false) )
+        if ((SpinAceManager.GameState == GameState.Playing && SpinAceManager.GameMode == GameMode.Normal) && ((Vector3.Distance(tr.position, SpinAceManager.MainCamera.tr.position) > transparentDistanceMax && transparent == true) || Vector3.Distance(tr.position, SpinAceManager.MainCamera.tr.position) < transparentDistanceMax && transparent == false) )
         {
             ToggleTransparency();
         }

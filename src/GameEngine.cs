@@ -115,7 +115,7 @@ public class GameEngine : MonoBehaviour
     public Color currentObstacleColor;
     public Color currentObstacleSecondaryColor;
 
-    private int currentColorID, currentColor2ID, highScore, points, crystalsPerGame, crystals;
+    private int currentColorID, highScore, points, crystalsPerGame, crystals;
     private float colorT;
 
     private bool newHighScore;
@@ -172,10 +172,10 @@ public class GameEngine : MonoBehaviour
                     currentObstacleColor = Color.Lerp(colors[currentColorID], colors[currentColorID + 1], colorT);
                 if (secondaryColors.Count > 0)
                 {
-                    if (currentColor2ID == secondaryColors.Count - 1)
+                    if (currentColorID == secondaryColors.Count - 1)
                         currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColorID], secondaryColors[0], colorT);
                     else
-                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColorID], secondaryColors[currentColor2ID + 1], colorT);
+                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColorID], secondaryColors[currentColorID + 1], colorT);
                 }
 
             }
@@ -352,6 +352,7 @@ public class GameEngine : MonoBehaviour
             }
             if (PlayerPrefs.HasKey("newCount"))
             {
+                playerSave.newCount = PlayerPrefs.GetInt("newCount");
                 for (int i = 0; i < PlayerPrefs.GetInt("newCount"); i++)
                 {
                     playerSave.newItems.Add(PlayerPrefs.GetInt("new" + i));
@@ -607,7 +608,7 @@ public class GameEngine : MonoBehaviour
 
         SpinAceManager.UIManager.UpdateControlsUI();
 
-        SpinAceManager.UIManager.SetCrystals(crystals, false);
+        SpinAceManager.UIManager.SetCrystals(Crystals, false);
 
         SpinAceManager.SoundManager.PlayNewGame();
         SpinAceManager.Player.StartGame();

@@ -36,7 +36,6 @@ public class Items : MonoBehaviour
                         items.Price = item.price;
                         items.ItemID = item.itemID;
                         items.Icon = item.buttonIcon;
-                        items.OriginalSkinColorwayID = item.originalSkinColorwayID;
                         items.Achievement = item.achievement;
 
                         if (SpinAceManager.PlayerSave.selectedAvatar == item.itemID)
@@ -54,6 +53,8 @@ public class Items : MonoBehaviour
                             // saved list.
                             items.Owned = items.Owned || item.ownedAtStart;
                         }
+                        // Set after Owned, whose setter turns Buy back on.
+                        items.OriginalSkinColorwayID = item.originalSkinColorwayID;
                         items.New = SpinAceManager.PlayerSave.newItems.Contains(items.ItemID) ? true : false;
                         items.Sprite = item.image;
                         allShownItems.Add(items);

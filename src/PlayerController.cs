@@ -332,7 +332,7 @@ public class PlayerController : MonoBehaviour
                     {
                         if (rotateDirectionY == RotatorDirection.Forward)
                         {
-                            if (rotatorComponent.direction == RotatorDirection.Forward)
+                            if (rotatorComponent.direction == RotatorDirection.Left)
                             {
                                 m1 = Vector3.Lerp(startRotPos, startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
                                 m2 = Vector3.Lerp(startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
@@ -563,11 +563,11 @@ public class PlayerController : MonoBehaviour
         startRot = SpinAceManager.Player.tr.rotation;
         startRotPos = rotator.transform.position;
 
-        if (rotatorComponent.direction == RotatorDirection.Forward)
+        if (rotatorComponent.direction == RotatorDirection.Left)
         {
             localForward = Vector3.right;
 
-            // A forward rotator reached while heading right turns back onto the base heading with
+            // A left rotator reached while heading right turns back onto the base heading with
             // yaw 0. Otherwise it turns left to yaw -90. The Right branch mirrors this.
             if (rotateDirectionX == RotatorDirection.Right)
             {
@@ -585,7 +585,7 @@ public class PlayerController : MonoBehaviour
         {
             localForward = -Vector3.right;
 
-            if (rotateDirectionX == RotatorDirection.Forward)
+            if (rotateDirectionX == RotatorDirection.Left)
             {
                 rotateDirectionX = RotatorDirection.Forward;
                 localForward = -Vector3.forward;

@@ -21,6 +21,7 @@ public class PlayerTransparency : MonoBehaviour
     {
         tr = gameObject.transform;
         meshRenderer = GetComponent<MeshRenderer>();
+        StartCoroutine(TransparencyCheck());
     }
 
     IEnumerator TransparencyCheck()

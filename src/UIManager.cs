@@ -28,6 +28,8 @@ public class UIManager : MonoBehaviour {
 
 	[SerializeField] private GameObject adErrorWindow;
 
+	[SerializeField] private NewSkinsPopup newSkinsPopup;
+
 	[SerializeField] private GameObject startUI;
 	private StartUI startUIComponent;
 
@@ -97,6 +99,7 @@ public class UIManager : MonoBehaviour {
 	internal void SkinUnlocked() {
 		onSkinUnlocked.Invoke();
 		StartCoroutine(ShowNewAchievement());
+		StartCoroutine(ShowNewSkins());
 
 		notification.Amount++;
 	}
@@ -439,6 +442,32 @@ public class UIManager : MonoBehaviour {
 
 			yield return new WaitForSeconds(1.8f);
 			newAchievementNotification.gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// Waits as ShowNewAchievement does, so the unlock is recorded in PlayerSave.newItems first,
+	/// then shows the popup with every new avatar.
+	/// </summary>
+	public IEnumerator ShowNewSkins() {
+		yield return new WaitForSeconds(1.8f);
+
+		if (newSkinsPopup) {
+			var images = new List<Sprite>();
+			var descriptions = new List<string>();
+
+			foreach (var id in SpinAceManager.PlayerSave.newItems) {
+				var item = System.Array.Find(SpinAceManager.AvatarManager.avatarItems, current => current.itemID == id);
+				if (item != null) {
+					images.Add(item.image);
+					descriptions.Add(item.achievement ? item.achievement.Description : item.name);
+				}
+			}
+
+			if (images.Count > 0) {
+				newSkinsPopup.gameObject.SetActive(true);
+				newSkinsPopup.AddAchievements(images.ToArray(), descriptions.ToArray());
+			}
 		}
 	}
 

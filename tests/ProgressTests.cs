@@ -14,7 +14,7 @@ public class ProgressTests
     }
 
     [Fact]
-    public void PlayingThreeGamesUnlocksTheGoldJetWithNoticeBadgeAndPopup()
+    public void AchievementOfThreeGamesUnlocksTheGoldJetWithNoticeBadgeAndPopup()
     {
         var game = Game.Start(1, Game.Prefs(("hasChosenControls", 1)));
         PlayAndLeave(game);

@@ -54,7 +54,7 @@ public class Session
         }
         if (answer != null) return answer;
         var after = Snapshot();
-        var changes = after.Where(p => !before.TryGetValue(p.Key, out var v) || v != p.Value).Select(p => $"  {p.Key}: {p.Value}")
+        var changes = after.Where(p => p.Key != "text FPS" && (!before.TryGetValue(p.Key, out var v) || v != p.Value)).Select(p => $"  {p.Key}: {p.Value}")
             .Concat(before.Keys.Where(k => !after.ContainsKey(k)).Select(k => $"  {k}: gone")).ToList();
         return changes.Count == 0 ? "nothing changed" : string.Join("\n", changes);
     }
@@ -129,7 +129,10 @@ public class Session
         quit = true;
     }
 
-    static string Path(Transform t) => t.parent == null || t.parent.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    /// <summary>A shop entry goes by its item's name.</summary>
+    static string NameOf(Transform t) => t.GetComponent<ItemsElement>()?.Name ?? t.name;
+
+    static string Path(Transform t) => t.parent == null || t.parent.parent == null ? NameOf(t) : Path(t.parent) + "/" + NameOf(t);
 
     /// <summary>What the screen shows, one line an item.</summary>
     public Dictionary<string, string> Snapshot()
@@ -147,7 +150,8 @@ public class Session
         foreach (var (name, b) in Buttons().Where(p => p.button.gameObject.activeInHierarchy))
         {
             var label = b.GetComponent<ItemsElement>()?.Name ?? b.GetComponentsInChildren<Text>().FirstOrDefault()?.text;
-            s["button " + name] = (label != null ? $"\"{label}\"" : "") + (b.enabled && b.interactable ? "" : " (greyed)");
+            var item = b.transform.parent?.GetComponent<ItemsElement>();
+            s["button " + name] = (label != null ? $"\"{label}\"" : "") + (item != null ? " for " + item.Name : "") + (b.enabled && b.interactable ? "" : " (greyed)");
         }
         return s;
     }

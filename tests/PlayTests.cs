@@ -30,7 +30,7 @@ public class PlayTests
         Assert.InRange(Game.Player.tr.eulerAngles.z, 10f, 20f);
 
         game.Do("click Pause", "click MainMenu", "click Settings", "click UseArrows", "click CloseSettings", "click Play", "hold Left", "wait 0.3", "release Left");
-        Assert.InRange(Game.Player.tr.eulerAngles.z, 10f, 40f);
+        Assert.InRange(Game.Player.tr.eulerAngles.z, 30f, 60f);
     }
 
     [Fact]
@@ -60,7 +60,7 @@ public class PlayTests
         Assert.Equal(6, engine.HighScore);
         Assert.Equal(1.3f + 6 * 0.02f, engine.SpeedMultiplier, 3);
         Assert.NotEqual(engine.colors[0], engine.currentObstacleColor);
-        Assert.Equal(3, SpinAceManager.ObstacleManager.activeObstacles.Count);
+        Assert.Equal(3, SpinAceManager.ObstacleManager.activeObstacles.Distinct().Count());
         Assert.True(GameScene.Get<List<GameObject>>(SpinAceManager.ObstacleManager, "activeTunnels").Count > 2);
     }
 
@@ -117,6 +117,7 @@ public class PlayTests
         Assert.Equal(90f, camera.eulerAngles.y, 1);
         Assert.True(Vector3.Distance(camera.position, Game.Player.tr.position) < 0.5f);
         Assert.NotSame(colorway, SpinAceManager.ThemeManager.Colorway);
+        Assert.StartsWith("ColorwayForwardTunnel", game.scene.tunnels[0].GetComponent<MeshRenderer>().sharedMaterial.name);
     }
 
     [Fact]

@@ -8,9 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     /// <summary>A call set in the scene: a method of an object, by name, with fixed arguments.</summary>
     [Serializable]
     public class PersistentCall
@@ -50,25 +47,13 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
-        public void Invoke()
-        {
-            InvokeCalls(null);
-            foreach (var l in (listeners ?? new List<UnityAction>()).ToList()) l();
-        }
+        public void Invoke() => InvokeCalls(null);
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        [NonSerialized] List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => (listeners ??= new List<UnityAction<T0>>()).Add(call);
-        public void Invoke(T0 arg0)
-        {
-            InvokeCalls(arg0);
-            foreach (var l in (listeners ?? new List<UnityAction<T0>>()).ToList()) l(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokeCalls(arg0);
     }
 }
 

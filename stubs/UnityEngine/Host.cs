@@ -30,6 +30,8 @@ namespace UnityEngine
             liveObjects.Clear(); behaviours.Clear(); touching.Clear(); loggedErrors.Clear(); later.Clear();
             sceneStarted = false; frameCount = 0;
             Time.Reset(); Input.Reset();
+            Advertisements.Advertisement.testReady = true;
+            Advertisements.Advertisement.testResult = Advertisements.ShowResult.Finished;
         }
 
         /// <summary>Awakens the objects built so far, in creation order, as Unity does on loading a scene.</summary>
@@ -65,7 +67,7 @@ namespace UnityEngine
             {
                 if (m.destroyed) continue;
                 foreach (var c in m.coroutines.ToList())
-                    if (c.resumeFrame <= frameCount && (c.waitFor == null || c.waitFor is double due && Time.timeAsDouble >= due - 1e-6))
+                    if (m.coroutines.Contains(c) && c.resumeFrame <= frameCount && (c.waitFor == null || c.waitFor is double due && Time.timeAsDouble >= due - 1e-6))
                         Step(m, c);
                 foreach (var i in m.invokes.ToList())
                 {
@@ -78,14 +80,8 @@ namespace UnityEngine
             inEndOfFrame = true;
             foreach (var m in behaviours.ToList())
                 foreach (var c in m.coroutines.ToList())
-                    if (c.waitFor is WaitForEndOfFrame && c.resumeFrame <= frameCount) Step(m, c);
+                    if (m.coroutines.Contains(c) && c.waitFor is WaitForEndOfFrame && c.resumeFrame <= frameCount) Step(m, c);
             inEndOfFrame = false;
-        }
-
-        /// <summary>Runs frames for the given seconds of unscaled time.</summary>
-        public static void Run(float seconds)
-        {
-            for (int i = 0, n = (int)Math.Round(seconds / FrameTime); i < n; i++) Frame();
         }
 
         /// <summary>Sends a message such as OnApplicationFocus to every awakened script on an active object.</summary>

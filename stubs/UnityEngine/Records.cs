@@ -12,10 +12,8 @@ namespace UnityEngine
     {
         internal static double timeAsDouble, unscaled;
         public static float time => (float)timeAsDouble;
-        public static float realtimeSinceStartup => (float)unscaled;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime => Host.FrameTime;
         public static float timeScale { get; set; } = 1f;
 
         internal static void Advance()
@@ -74,8 +72,7 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int vibrations;
-        public static void Vibrate() { vibrations++; Console.WriteLine("[vibrate]"); }
+        public static void Vibrate() => Console.WriteLine("[vibrate]");
     }
 
     public static class QualitySettings { public static int vSyncCount { get; set; } = 1; }
@@ -297,7 +294,6 @@ namespace UnityEngine
         public Collision(Collider other) { collider = other; }
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     [Serializable]

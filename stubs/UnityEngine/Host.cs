@@ -291,13 +291,14 @@ namespace UnityEngine
 
         static void Physics()
         {
-            var bodies = liveObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
+            var active = liveObjects.Where(g => g.activeInHierarchy).ToList();
+            var bodies = active.SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
             foreach (var rb in bodies.Where(b => !b.isKinematic && b.useGravity))
             {
                 rb.velocity += Vector3.up * (-9.81f * Time.deltaTime);
                 rb.transform.position += rb.velocity * Time.deltaTime;
             }
-            var colliders = liveObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<BoxCollider>()).Where(c => c.enabled).ToList();
+            var colliders = active.SelectMany(g => g.components.OfType<BoxCollider>()).Where(c => c.enabled).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)

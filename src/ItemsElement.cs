@@ -50,7 +50,11 @@ public class ItemsElement : MonoBehaviour
                 }
 
                 else
+                {
                     unavailableLabel.SetActive(false);
+                    // With the original owned, a Buy button hidden by an earlier call shows again.
+                    buyButton.SetActive(!Owned && Price > 0);
+                }
             }
 
             else
@@ -450,10 +454,9 @@ public class ItemsElement : MonoBehaviour
         if (New)
         {
             New = false;
+            SpinAceManager.PlayerSave.newItems.Remove(ItemID);
+            SpinAceManager.PlayerSave.newCount--;
         }
-
-        SpinAceManager.PlayerSave.newItems.Remove(ItemID);
-        SpinAceManager.PlayerSave.newCount--;
     }
 
     /// <summary>

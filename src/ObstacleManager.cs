@@ -87,6 +87,7 @@ public class ObstacleManager : MonoBehaviour
         obstacleDirectionX = RotatorDirection.Forward;
         oldDirectionX = RotatorDirection.Forward;
         obstacleDirectionY = RotatorDirection.Forward;
+        returnToRotator = null;
 
         foreach(GameObject o in activeObstacles)
         {

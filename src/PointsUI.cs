@@ -161,6 +161,7 @@ public class PointsUI : MonoBehaviour
     {
         pausePanel.SetActive(false);
         Time.timeScale = 1;
+        pauseButton.enabled = true;
         SpinAceManager.UIManager.ToggleStartUI(true);
     }
 

@@ -67,7 +67,8 @@ public class LoseTests
         game.Do("click WatchAd");
         game.scene.Frame();
         Assert.False(game.Shows("panel AdError"));
-        Assert.NotEqual(GameState.Playing, SpinAceManager.GameState);
+        Assert.False(game.Shows("text PointsUI/Countdown"));
+        Assert.False(SpinAceManager.GameEngine.secondChanceUsed);
 
         game = CrashedGame(0);
         game.scene.Run(0.6f);
@@ -107,20 +108,30 @@ public class LoseTests
     }
 
     [Fact]
-    public void TheSecondChanceIsOfferedOncePerRun()
+    public void TheSecondChanceIsOfferedOncePerRunAndResumesAtThatRunsOwnCheckpoint()
     {
-        var game = CrashedGame(0);
-        game.scene.Run(0.6f);
-        game.Do("click WatchAd");
-        game.scene.Run(3.5f);
+        var game = Game.Start(1, Game.Prefs(("hasChosenControls", 1)));
+        game.Do("click Play");
+        game.Fly(60, () =>
+        {
+            int next = GameScene.Get<int>(Game.Player, "nextObstacleID");
+            var rotator = next > 0 ? SpinAceManager.ObstacleManager.activeObstacles[next - 1].GetComponent<Rotator>() : null;
+            return rotator && (rotator.direction == RotatorDirection.Up || rotator.direction == RotatorDirection.Down);
+        });
         game.CrashIntoNextObstacle();
         game.scene.Run(0.6f);
-        Assert.False(game.Shows("button WatchAd"));
+        Assert.NotNull(SpinAceManager.ObstacleManager.returnToRotator);
+        game.Do("click NoThanks");
 
         game.Do("click Retry");
         game.CrashIntoNextObstacle();
         game.scene.Run(0.6f);
         Assert.True(game.Shows("button WatchAd"));
+        game.Do("click WatchAd");
+        game.scene.Frame();
+        Assert.Equal(SpinAceManager.ObstacleManager.activeObstacles[0].transform.position - new Vector3(0, 0, 0.6f), Game.Player.tr.position);
+        game.Fly(3.5f);
+        Assert.Equal(GameState.Playing, SpinAceManager.GameState);
     }
 
     [Fact]

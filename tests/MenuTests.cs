@@ -29,6 +29,8 @@ public class MenuTests
         game.Do("click MainMenu");
         Assert.Equal(GameState.Waiting, SpinAceManager.GameState);
         Assert.True(game.Shows("panel StartUI"));
+        game.Do("click Play", "click Pause");
+        Assert.Equal(GameState.Paused, SpinAceManager.GameState);
     }
 
     [Fact]

@@ -54,6 +54,8 @@ public class ProgressTests
         var game = Game.Start(1, Game.Prefs(("hasChosenControls", 1)));
         StatisticsRepository.Instance.PlayGames = 3;
         game = game.Restart();
+        game.Do("click Shop");
+        game.Click(Game.ShopItem("Jet").GetComponent<UnityEngine.UI.Button>());
         SpinAceManager.SavePlayerData();
         game.Restart();
 

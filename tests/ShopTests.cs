@@ -56,7 +56,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void AColourVariantCannotBeBoughtBeforeItsOriginal()
+    public void AColourVariantCannotBeBoughtBeforeItsOriginalAndCanAfterIt()
     {
         var game = Game.Start(1, Game.Prefs(("crystals", 100), ("hasChosenControls", 1)));
         game.Do("click Shop");
@@ -64,5 +64,10 @@ public class ShopTests
 
         Assert.False(Part(variant, "buyButton").activeSelf);
         Assert.True(Part(variant, "unavailableLabel").activeSelf);
+
+        game.Click(Game.ShopItem("Red Jet").Child("Buy"));
+        game.Do("click CloseShop", "click Shop");
+        Assert.True(Part(variant, "buyButton").activeSelf);
+        Assert.False(Part(variant, "unavailableLabel").activeSelf);
     }
 }

@@ -143,6 +143,7 @@ public class Session
             ["points"] = SpinAceManager.GameEngine.Points.ToString(),
             ["crystals"] = SpinAceManager.PlayerSave.crystals.ToString()
         };
+        if (RenderSettings.skybox) s["sky"] = RenderSettings.skybox.name;
         foreach (Transform panel in scene.canvas.transform)
             if (panel.gameObject.activeSelf && panel.GetComponent<Text>() == null) s["panel " + panel.name] = "shown";
         foreach (var t in Host.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Text>()))
@@ -151,8 +152,11 @@ public class Session
         {
             var label = b.GetComponent<ItemsElement>()?.Name ?? b.GetComponentsInChildren<Text>().FirstOrDefault()?.text;
             var item = b.transform.parent?.GetComponent<ItemsElement>();
-            s["button " + name] = (label != null ? $"\"{label}\"" : "") + (item != null ? " for " + item.Name : "") + (b.enabled && b.interactable ? "" : " (greyed)");
+            var icon = b.GetComponent<ButtonIconSwap>() is ButtonIconSwap swap ? GameScene.Get<GameObject[]>(swap, "icons").FirstOrDefault(i => i.activeSelf) : null;
+            s["button " + name] = (label != null ? $"\"{label}\"" : "") + (item != null ? " for " + item.Name : "") + (icon != null ? ", icon " + icon.name : "") + (b.enabled && b.interactable ? "" : " (greyed)");
         }
+        foreach (var a in Host.Objects.SelectMany(g => g.GetComponents<AudioSource>()).Where(a => a.isPlaying))
+            s["sound " + a.name] = a.clip?.name;
         return s;
     }
 

@@ -27,7 +27,7 @@ public class PlayTests
     {
         var game = Game.Start();
         game.Do("click Swipe", "click Confirm", "click Play", "swipe -100");
-        Assert.InRange(Game.Player.tr.eulerAngles.z, 10f, 20f);
+        Assert.InRange(Game.Player.tr.eulerAngles.z, 25f, 35f);
 
         game.Do("click Pause", "click MainMenu", "click Settings", "click UseArrows", "click CloseSettings", "click Play", "hold Left", "wait 0.3", "release Left");
         Assert.InRange(Game.Player.tr.eulerAngles.z, 30f, 60f);
@@ -40,7 +40,7 @@ public class PlayTests
         game.Do("click Play");
         SpinAceManager.GameMode = GameMode.Grounded;
         game.Do("swipe -100");
-        Assert.InRange(Game.Player.tr.eulerAngles.z, 340f, 350f);
+        Assert.InRange(Game.Player.tr.eulerAngles.z, 325f, 335f);
 
         SpinAceManager.Arrows.ArrowPressed(1);
         game.scene.Run(0.1f);

@@ -124,7 +124,6 @@ namespace UnityEngine
             Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
 
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -196,13 +195,12 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public readonly List<string> triggers = new List<string>();
         public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public string playing;
         public void SetTrigger(string name) => triggers.Add(name);
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void Play(string state, int layer = -1, float normalizedTime = 0f) => playing = state;
-        public void Play(int stateHash) => playing = stateHash.ToString();
-        public void StopPlayback() => playing = null;
+        public void Play(string state, int layer = -1, float normalizedTime = 0f) { }
+        public void Play(int stateHash) { }
+        public void StopPlayback() { }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new AnimatorClipInfo[0];
     }
 

@@ -146,8 +146,8 @@ public class Session
         if (RenderSettings.skybox) s["sky"] = RenderSettings.skybox.name;
         foreach (Transform panel in scene.canvas.transform)
             if (panel.gameObject.activeSelf && panel.GetComponent<Text>() == null) s["panel " + panel.name] = "shown";
-        foreach (var t in Host.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Text>()))
-            if (t.enabled && t.name != "Label") s["text " + Path(t.transform)] = t.text;
+        foreach (var t in Host.Objects.SelectMany(g => g.GetComponents<Text>()).Where(Shown))
+            if (t.name != "Label") s["text " + Path(t.transform)] = t.text;
         foreach (var (name, b) in Buttons().Where(p => p.button.gameObject.activeInHierarchy))
         {
             var label = b.GetComponent<ItemsElement>()?.Name ?? b.GetComponentsInChildren<Text>().FirstOrDefault()?.text;

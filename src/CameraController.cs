@@ -87,14 +87,15 @@ public class CameraController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the number of entries in layer 0's current clip info, and StartGame waits that many
-    /// seconds.
+    /// Returns the length in seconds of layer 0's current clip, 0 when there is none, and StartGame
+    /// waits that long.
     /// </summary>
     public float GetWaitLength()
     {
         if (animator != false)
         {
-            return animator.GetCurrentAnimatorClipInfo(0).Length;
+            AnimatorClipInfo[] clipInfo = animator.GetCurrentAnimatorClipInfo(0);
+            return clipInfo.Length > 0 ? clipInfo[0].clip.length : 0f;
         }
         else
         {

@@ -53,7 +53,7 @@ public class Crystal : MonoBehaviour
             }
         }
 
-        SpinAce.SpinAceManager.UIManager.ToggleCrystal(true, tr.position);
+        SpinAce.SpinAceManager.UIManager.ToggleCrystal(true, transform.position);
     }
 
     void Update()

@@ -118,7 +118,7 @@ public class GameEngine : MonoBehaviour
     private int currentColorID, highScore, points, crystalsPerGame, crystals;
     private float colorT;
 
-    private bool newHighScore;
+    public bool newHighScore;
     
     private bool isStarting = false;
     
@@ -172,20 +172,20 @@ public class GameEngine : MonoBehaviour
                     currentObstacleColor = Color.Lerp(colors[currentColorID], colors[currentColorID + 1], colorT);
                 if (secondaryColors.Count > 0)
                 {
-                    if (currentColorID == secondaryColors.Count - 1)
-                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColorID], secondaryColors[0], colorT);
+                    // The secondary list may be shorter than the primary one, so it wraps on its own.
+                    int secondaryColorID = currentColorID % secondaryColors.Count;
+                    if (secondaryColorID == secondaryColors.Count - 1)
+                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[secondaryColorID], secondaryColors[0], colorT);
                     else
-                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColorID], secondaryColors[currentColorID + 1], colorT);
+                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[secondaryColorID], secondaryColors[secondaryColorID + 1], colorT);
                 }
 
             }
 
-            // Setting zero at game start skips the UI progression update, the crystal count and
-            // the save.
+            // Setting zero at game start skips the UI progression update and the save.
             if (value > 0)
             {
                 SpinAceManager.UIManager.UpdateLevelProgressionPanels();
-                collectedCrystals++;
             }
 
             SpeedMultiplier += speedStepIncreasing;
@@ -223,6 +223,9 @@ public class GameEngine : MonoBehaviour
         // the size of the change.
         set
         {
+            // Only a gain counts as collected; paying for a second chance is no source.
+            if (value > crystals)
+                collectedCrystals += value - crystals;
             crystals = value;
             crystalsPerGame++;
 
@@ -234,8 +237,8 @@ public class GameEngine : MonoBehaviour
                 {
                     Singleton<StatisticsRepository>.Instance.DiamondsPerGame = crystalsPerGame;
                 }
-                // Only a positive total is written to PlayerPrefs; zero is kept in memory.
-                if (value > 0)
+                // Zero is written too, so spending every crystal is not undone on the next launch.
+                if (value >= 0)
                 {
                     SavePlayerData();
                 }
@@ -312,12 +315,12 @@ public class GameEngine : MonoBehaviour
                 PlayerSave.lastChestOpen = PlayerPrefs.GetString("lastChestOpen");
                 // lastChestOpen holds DateTime ticks as a string; the difference is in ticks,
                 // 10,000 per millisecond.
-                ulong diff = ((ulong)DateTime.Now.Ticks - ulong.Parse(SpinAceManager.PlayerSave.lastChestOpen));
+                long diff = (DateTime.Now.Ticks - long.Parse(SpinAceManager.PlayerSave.lastChestOpen));
                 if (SpinAceManager.UIManager.GiftTimer)
                 {
                     // Remaining seconds of the gift wait; for example a 10 s wait opened 4 s ago
                     // leaves 6.
-                    int remainingTime = SpinAceManager.UIManager.GiftTimer.giftWaitTime - ((int)(diff / TimeSpan.TicksPerMillisecond) / 1000);
+                    int remainingTime = SpinAceManager.UIManager.GiftTimer.giftWaitTime - (int)(diff / TimeSpan.TicksPerMillisecond / 1000);
 
                     // The timer only restarts when part of the wait is still left.
                     if (remainingTime > 0 && remainingTime < SpinAceManager.UIManager.GiftTimer.giftWaitTime)

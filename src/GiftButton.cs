@@ -38,9 +38,9 @@ public class GiftButton : MonoBehaviour
         // A stored value of zero means no gift has been opened yet, so the button is left as is.
         if (ulong.Parse(SpinAceManager.PlayerSave.lastChestOpen) != 0)
         {
-            ulong diff = ((ulong)System.DateTime.Now.Ticks - ulong.Parse(SpinAceManager.PlayerSave.lastChestOpen));
+            long diff = (System.DateTime.Now.Ticks - long.Parse(SpinAceManager.PlayerSave.lastChestOpen));
 
-            var cooldown = -(giftWaitTime - (int)(diff / System.TimeSpan.TicksPerMillisecond)) / 1000;
+            var cooldown = (int)(-(giftWaitTime - diff / System.TimeSpan.TicksPerMillisecond) / 1000);
             if (cooldown < giftWaitTime)
             {
                 giftCooldown = giftWaitTime - cooldown;
@@ -62,7 +62,8 @@ public class GiftButton : MonoBehaviour
                     giftButton.interactable = true;
                 }
                 CR_Running = false;
-                StopCoroutine(UpdateGiftTimer());
+                // Stops the countdown that is waiting; it is the only coroutine this button runs.
+                StopAllCoroutines();
             }
 
         }
@@ -77,9 +78,9 @@ public class GiftButton : MonoBehaviour
             return;
         if (ulong.Parse(SpinAceManager.PlayerSave.lastChestOpen) != 0)
         { 
-            ulong diff = ((ulong)System.DateTime.Now.Ticks - ulong.Parse(SpinAceManager.PlayerSave.lastChestOpen));
+            long diff = (System.DateTime.Now.Ticks - long.Parse(SpinAceManager.PlayerSave.lastChestOpen));
 
-            var cooldown = -(giftWaitTime - (int)(diff / System.TimeSpan.TicksPerMillisecond)) / 1000;
+            var cooldown = (int)(-(giftWaitTime - diff / System.TimeSpan.TicksPerMillisecond) / 1000);
             if (cooldown < giftWaitTime)
             {
                 return;

@@ -300,12 +300,13 @@ public class ItemsElement : MonoBehaviour
         {
             isOwned = value;
 
-            // Owned needs buyButton, watchButton and an Image on this object; none of them is
-            // null-checked.
+            // Owned needs buyButton, watchButton, checkAchievementButton and an Image on this
+            // object; none of them is null-checked.
             if (isOwned)
             {
                 buyButton.SetActive(false);
                 watchButton.SetActive(false);
+                checkAchievementButton.SetActive(false);
 
                 gameObject.GetComponent<Image>().color = ownedColor;
             }

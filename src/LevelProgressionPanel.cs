@@ -115,7 +115,7 @@ public class LevelProgressionPanel : MonoBehaviour
                         AppsFlyer.trackRichEvent("af_level_achieved", eventValues);
 
                         GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, (LevelProgressionManager.Instance.CurrentLevel - 1).ToString());
-                        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, (LevelProgressionManager.Instance.CurrentLevel - 1).ToString());
+                        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, LevelProgressionManager.Instance.CurrentLevel.ToString());
                     }
                 }
 

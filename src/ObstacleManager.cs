@@ -110,6 +110,8 @@ public class ObstacleManager : MonoBehaviour
 
         tunnelsAhead.Clear();
         activeTunnels.Clear();
+        // A removal still waiting from the last game would drop a tunnel of this one.
+        StopAllCoroutines();
         // lastForward is a history of two forward-tunnel codes, where 0 means none queued yet.
         // Starting at zero makes the first forward tunnel tunnels[0].
         lastForward = new int[2];
@@ -183,7 +185,7 @@ public class ObstacleManager : MonoBehaviour
 
                             if(max + SpinAceManager.PlayerSave.level >= normalObstaclePrefabs.Length)
                             {
-                                max = normalObstaclePrefabs.Length - 1;
+                                max = normalObstaclePrefabs.Length;
                             }
                             else
                             {
@@ -192,9 +194,8 @@ public class ObstacleManager : MonoBehaviour
                             do
                             {
                                 // Random.Range(int, int) excludes its upper bound, so this picks
-                                // indices 1 to max-1. Index 0 (the Rotator) is never chosen here,
-                                // and when max is clamped to Length-1 the last normal prefab is
-                                // never chosen either.
+                                // indices 1 to max-1. Index 0 (the Rotator) is never chosen here;
+                                // max is clamped to Length, so the last normal prefab can be.
                                 number = Random.Range(1, max);
                             } while (obstaclesAhead[obstaclesAhead.Count - 1] == normalObstaclePrefabs[number] // Check if previously created obstacle was the same
                                 || obstaclesAhead.Count > 1 && obstaclesAhead[obstaclesAhead.Count - 2] == normalObstaclePrefabs[number]);
@@ -203,10 +204,9 @@ public class ObstacleManager : MonoBehaviour
                         {
                             do
                             {
-                                // The upper bound is exclusive, so the last grounded prefab is
-                                // never picked. Each retry also needs at least three distinct
-                                // prefabs in range, or the loop cannot end.
-                                number = Random.Range(0, groundedObstaclePrefabs.Length - 1);
+                                // The upper bound is exclusive. Each retry also needs at least
+                                // three distinct prefabs in range, or the loop cannot end.
+                                number = Random.Range(0, groundedObstaclePrefabs.Length);
                             } while (obstaclesAhead[obstaclesAhead.Count - 1] == groundedObstaclePrefabs[number] // Check if previously created obstacle was the same
                                 || obstaclesAhead.Count > 1 && obstaclesAhead[obstaclesAhead.Count - 2] == groundedObstaclePrefabs[number]);
                         }
@@ -445,7 +445,7 @@ public class ObstacleManager : MonoBehaviour
                             int max = levelIndependentNormalObstacles + SpinAceManager.PlayerSave.level;
 
                             if(max >= normalObstaclePrefabs.Length)
-                                max = normalObstaclePrefabs.Length - 1;
+                                max = normalObstaclePrefabs.Length;
 
                             number = Random.Range(1, max);
                         } while (obstaclesAhead[obstaclesAhead.Count - 1] == normalObstaclePrefabs[number] // Check if previously created obstacle was the same
@@ -456,7 +456,7 @@ public class ObstacleManager : MonoBehaviour
                     {
                         do
                         {
-                            number = Random.Range(0, groundedObstaclePrefabs.Length - 1);
+                            number = Random.Range(0, groundedObstaclePrefabs.Length);
                         } while (obstaclesAhead[obstaclesAhead.Count - 1] == groundedObstaclePrefabs[number] // Check if previously created obstacle was the same
                             || obstaclesAhead.Count > 1 && obstaclesAhead[obstaclesAhead.Count - 2] == groundedObstaclePrefabs[number]);
                     }
@@ -464,9 +464,9 @@ public class ObstacleManager : MonoBehaviour
             }
             else
             {
-                // This is the very first planned obstacle. It is never the Rotator, and with the
-                // exclusive bound the last normal prefab is excluded.
-                number = Random.Range(1, normalObstaclePrefabs.Length - 1);
+                // This is the very first planned obstacle. It is never the Rotator, and it keeps to
+                // the obstacles that the player's level unlocks, as the later picks do.
+                number = Random.Range(1, Mathf.Min(levelIndependentNormalObstacles + SpinAceManager.PlayerSave.level, normalObstaclePrefabs.Length));
             }
 
             // Once a non-Rotator obstacle follows an opposing Left/Right pair, the history is
@@ -644,16 +644,15 @@ public class ObstacleManager : MonoBehaviour
                 {
                     // The pickup sits half a length along the travel direction. In the normal
                     // stage it gets a small random jitter. In the grounded stage it is offset 0.22
-                    // to one side or up instead.
+                    // to one side, up or down instead.
                     if(gameModesAhead[id] == GameMode.Normal)
                         crystalSpawnPos = new Vector3((obstacleDirectionX == RotatorDirection.Left ? -obstacleLength * 0.5f + spawnPos.x : obstacleLength * 0.5f + spawnPos.x), Random.Range(-0.1f, 0.1f) + spawnPos.y, Random.Range(-0.1f, 0.1f) + spawnPos.z);
                     else
                     {
                         crystalSpawnPos = new Vector3((obstacleDirectionX == RotatorDirection.Left ? -obstacleLength * 0.5f + spawnPos.x : obstacleLength * 0.5f + spawnPos.x), spawnPos.y, spawnPos.z);
 
-                        // The integer range 1..4 excludes 4, so case 4 is never reached and items
-                        // are never offset downward.
-                        switch(Random.Range(1, 4))
+                        // The integer range excludes its upper bound, so 1..5 reaches all four cases.
+                        switch(Random.Range(1, 5))
                         {
                             case 1:{crystalSpawnPos += obstacleDirectionX == RotatorDirection.Left ? Vector3.forward * 0.22f : Vector3.forward * -0.22f; break;}
                             case 2:{crystalSpawnPos += obstacleDirectionX == RotatorDirection.Left ? Vector3.forward * -0.22f : Vector3.forward * 0.22f; break;}
@@ -669,7 +668,7 @@ public class ObstacleManager : MonoBehaviour
                     else
                     {
                         crystalSpawnPos = new Vector3(spawnPos.x, spawnPos.y, spawnPos.z + obstacleLength * 0.5f);
-                        switch(Random.Range(1, 4))
+                        switch(Random.Range(1, 5))
                         {
                             case 1:{crystalSpawnPos += Vector3.left * 0.22f; break;}
                             case 2:{crystalSpawnPos += Vector3.left * -0.22f; break;}
@@ -690,7 +689,7 @@ public class ObstacleManager : MonoBehaviour
                     {
                         boostSpawnPos = new Vector3((obstacleDirectionX == RotatorDirection.Left ? -obstacleLength * 0.5f + spawnPos.x : obstacleLength * 0.5f + spawnPos.x), spawnPos.y, spawnPos.z);
 
-                        switch(Random.Range(1, 4))
+                        switch(Random.Range(1, 5))
                         {
                             case 1:{boostSpawnPos += obstacleDirectionX == RotatorDirection.Left ? Vector3.forward * 0.22f : Vector3.forward * -0.22f; break;}
                             case 2:{boostSpawnPos += obstacleDirectionX == RotatorDirection.Left ? Vector3.forward * -0.22f : Vector3.forward * 0.22f; break;}
@@ -706,7 +705,7 @@ public class ObstacleManager : MonoBehaviour
                     else
                     {
                         boostSpawnPos = new Vector3(spawnPos.x, spawnPos.y, spawnPos.z + obstacleLength * 0.5f);
-                        switch(Random.Range(1, 4))
+                        switch(Random.Range(1, 5))
                         {
                             case 1:{boostSpawnPos += Vector3.left * 0.22f; break;}
                             case 2:{boostSpawnPos += Vector3.left * -0.22f; break;}

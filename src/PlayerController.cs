@@ -472,13 +472,13 @@ public class PlayerController : MonoBehaviour
             collision.gameObject.transform.parent.GetComponent<Obstacle>().PlayIdle();
 
             // The collision was with an obstacle already counted as passed. So the point for it is
-            // taken back, and a high score raised by that point is taken back too. nextObstacleID
-            // steps back so the retry aims at that obstacle again.
+            // taken back, and a high score that this run raised with that point is taken back too.
+            // nextObstacleID steps back so the retry aims at that obstacle again.
             if (!collision.gameObject.transform.parent.GetComponent<Obstacle>().active)
             {
                 SpinAceManager.GameEngine.Points--;
 
-                if (SpinAceManager.GameEngine.HighScore == SpinAceManager.GameEngine.Points + 1) SpinAceManager.GameEngine.HighScore--;
+                if (SpinAceManager.GameEngine.newHighScore && SpinAceManager.GameEngine.HighScore == SpinAceManager.GameEngine.Points + 1) SpinAceManager.GameEngine.HighScore--;
 
                 nextObstacleID--;
             }

@@ -13,9 +13,10 @@ public class Swipe : MonoBehaviour {
 
 	/// <summary>
 	/// Input runs while playing, during a countdown, or whenever a SensitivityCheck is on this
-	/// object, so sensitivity can be tested outside a game.
+	/// object, so sensitivity can be tested outside a game. It reads input every frame, since the
+	/// press and touch-began events last only the frame they happen in.
 	/// </summary>
-	private void FixedUpdate() {
+	private void Update() {
 		if (SpinAceManager.GameState != GameState.Playing &&
 		    !SpinAceManager.UIManager.IsCountdownRunning() && sensitivityCheck == null) return;
 

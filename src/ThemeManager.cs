@@ -106,8 +106,10 @@ public class ThemeManager : MonoBehaviour {
             // Random.Range with ints excludes the maximum, so the last theme item is never chosen
             // at start.
             currentThemeID = UnityEngine.Random.Range(0, themeItems.Length - 1);
-            Colorway = themeItems[currentThemeID].colorway;
-            SkyMaterial = themeItems[currentThemeID].skyMaterials;
         } while (themeItems[currentThemeID].skyMaterials == null);
+
+        // Applied once a theme with a sky is picked, as NextTheme does.
+        Colorway = themeItems[currentThemeID].colorway;
+        SkyMaterial = themeItems[currentThemeID].skyMaterials;
     }
 }

@@ -90,7 +90,9 @@ public class MenuTests
         gift.Gift();
         Assert.Equal(crystals, SpinAceManager.PlayerSave.crystals);
 
-        SpinAceManager.PlayerSave.lastChestOpen = (DateTime.Now.Ticks - TimeSpan.TicksPerSecond * 11).ToString();
+        SpinAceManager.PlayerSave.lastChestOpen = (DateTime.Now.Ticks - TimeSpan.TicksPerDay * 30).ToString();
+        game.Do("focus on", "wait 1.5");
+        Assert.Equal(" \"Gift Box\"", " " + game.Snapshot()["button Gift"]);
         gift.Gift();
         Assert.True(SpinAceManager.PlayerSave.crystals > crystals);
     }

@@ -84,6 +84,11 @@ public class PlayTests
         Assert.Equal(1, GameScene.Get<int>(engine, "currentColorID"));
         Assert.True(t > 0);
         Assert.Equal(Color.Lerp(engine.secondaryColors[1], engine.secondaryColors[2], t), engine.currentObstacleSecondaryColor);
+
+        engine.secondaryColors = engine.secondaryColors.Take(2).ToList();
+        for (int i = 0; i < 11; i++) engine.Points++;
+        Assert.Equal(2, GameScene.Get<int>(engine, "currentColorID"));
+        Assert.Equal(Color.Lerp(engine.secondaryColors[0], engine.secondaryColors[1], GameScene.Get<float>(engine, "colorT")), engine.currentObstacleSecondaryColor);
     }
 
     static void PassRotator(Session game, RotatorDirection direction)

@@ -54,6 +54,18 @@ public class PresentationTests
     }
 
     [Fact]
+    public void AThemeWithoutASkyIsPassedOverWhenTheStartThemeIsPicked()
+    {
+        PlayerPrefs.FilePath = Game.NewPrefsFile();
+        var scene = GameScene.Load(1);
+        var noSky = new Item { name = "NoSky", colorway = scene.themeItems[1].colorway, skyMaterials = null };
+        scene.engine.GetComponent<ThemeManager>().themeItems = new[] { noSky, noSky, scene.themeItems[0], scene.themeItems[1] };
+        scene.Frame();
+        Assert.Same(scene.themeItems[0].colorway.obstaclePrimaryColors, SpinAceManager.GameEngine.colors);
+        Assert.Same(scene.themeItems[0].skyMaterials.tunnelParticles, SpinAceManager.MainCamera.playingParticles);
+    }
+
+    [Fact]
     public void AnalyticsAndAttributionEventsReachTheSdkStandIns()
     {
         Session game = null;
@@ -96,6 +108,18 @@ public class PresentationTests
 
         Assert.Equal("Count", game.scene.canvas.transform.FindChildByRecursive("Count").name);
         Assert.Null(game.scene.canvas.transform.FindChildByRecursive("Nothing"));
+    }
+
+    [Fact]
+    public void TheCameraIntroRunsForTheLengthOfItsClipBeforeTheCameraGoesBehindTheShip()
+    {
+        var game = Game.Start();
+        SpinAceManager.MainCamera.GetComponent<Animator>().clip = new AnimationClip { length = 0.5f };
+        game.Do("click Confirm", "click Play");
+        game.scene.Run(0.4f);
+        Assert.NotEqual(0f, SpinAceManager.MainCamera.tr.eulerAngles.y);
+        game.scene.Run(0.2f);
+        Assert.Equal(0f, SpinAceManager.MainCamera.tr.eulerAngles.y);
     }
 
     [Fact]

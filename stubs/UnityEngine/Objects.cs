@@ -182,6 +182,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => coroutines.RemoveAll(c => c.routine == routine);
         public void StopCoroutine(Coroutine routine) => coroutines.Remove(routine);
+        public void StopAllCoroutines() => coroutines.Clear();
 
         public void Invoke(string method, float time) => InvokeRepeating(method, time, -1);
         public void InvokeRepeating(string method, float time, float repeatRate) =>

@@ -187,11 +187,14 @@ namespace UnityEngine
         }
     }
 
-    public struct AnimatorClipInfo { }
+    public class AnimationClip : Object { public float length; }
 
-    /// <summary>Records what the game asks of it; there are no clips.</summary>
+    public struct AnimatorClipInfo { public AnimationClip clip; }
+
+    /// <summary>Records what the game asks of it; while enabled, its current clip is the one a scene gives it, if any.</summary>
     public class Animator : Behaviour
     {
+        public AnimationClip clip;
         public float speed { get; set; } = 1f;
         public readonly List<string> triggers = new List<string>();
         public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -201,7 +204,8 @@ namespace UnityEngine
         public void Play(string state, int layer = -1, float normalizedTime = 0f) { }
         public void Play(int stateHash) { }
         public void StopPlayback() { }
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) => new AnimatorClipInfo[0];
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer) =>
+            enabled && clip != null ? new[] { new AnimatorClipInfo { clip = clip } } : new AnimatorClipInfo[0];
     }
 
     public class ParticleSystem : Component

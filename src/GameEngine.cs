@@ -115,7 +115,7 @@ public class GameEngine : MonoBehaviour
     public Color currentObstacleColor;
     public Color currentObstacleSecondaryColor;
 
-    private int currentColorID, highScore, points, crystalsPerGame, crystals;
+    private int currentColorID, currentColor2ID, highScore, points, crystalsPerGame, crystals;
     private float colorT;
 
     public bool newHighScore;
@@ -173,11 +173,11 @@ public class GameEngine : MonoBehaviour
                 if (secondaryColors.Count > 0)
                 {
                     // The secondary list may be shorter than the primary one, so it wraps on its own.
-                    int secondaryColorID = currentColorID % secondaryColors.Count;
-                    if (secondaryColorID == secondaryColors.Count - 1)
-                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[secondaryColorID], secondaryColors[0], colorT);
+                    currentColor2ID = currentColorID % secondaryColors.Count;
+                    if (currentColor2ID == secondaryColors.Count - 1)
+                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColor2ID], secondaryColors[0], colorT);
                     else
-                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[secondaryColorID], secondaryColors[secondaryColorID + 1], colorT);
+                        currentObstacleSecondaryColor = Color.Lerp(secondaryColors[currentColor2ID], secondaryColors[currentColor2ID + 1], colorT);
                 }
 
             }

@@ -9,7 +9,6 @@ public class Swipe : MonoBehaviour {
 
 	private float swipeDelta;
 	private float oldSwipeDelta;
-	private float oldSwipeDeltaTemp;
 
 	/// <summary>
 	/// Input runs while playing, during a countdown, or whenever a SensitivityCheck is on this
@@ -53,13 +52,12 @@ public class Swipe : MonoBehaviour {
 
 	/// <summary>
 	/// Returns movement since the previous call, not since the touch began. Example: deltas 40 then
-	/// 55 give 15 before the multiplier. The sign flips when GameMode is not 0.
+	/// 55 give 15 before the multiplier. The sign flips when GameMode is not Normal.
 	/// </summary>
 	public float GetSwipeValue() {
 		if (!isDragging) return 0;
-		oldSwipeDeltaTemp = oldSwipeDelta;
+		var delta = (swipeDelta - oldSwipeDelta) * SpinAceManager.GameEngine.swipeMultiplier * (SpinAceManager.GameMode == GameMode.Normal ? 1 : -1);
 		oldSwipeDelta = swipeDelta;
-		var delta = (swipeDelta - oldSwipeDeltaTemp) * SpinAceManager.GameEngine.swipeMultiplier * ((int)SpinAceManager.GameMode == 0 ? 1 : -1);
 		return delta;
 	}
 

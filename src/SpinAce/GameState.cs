@@ -6,9 +6,6 @@ namespace SpinAce
     /// </summary>
     public enum GameState { Waiting, Playing, Paused, Lost }
 
-    /// <summary>
-    /// Normal must stay first: Swipe tests (int)GameMode == 0.
-    /// </summary>
     public enum GameMode { Normal, Grounded }
 
     public enum SkyMaterialType { ForwardTunnel, RotatingTunnel }

@@ -92,7 +92,7 @@ public class CameraController : MonoBehaviour
     /// </summary>
     public float GetWaitLength()
     {
-        if (animator != false)
+        if (animator)
         {
             AnimatorClipInfo[] clipInfo = animator.GetCurrentAnimatorClipInfo(0);
             return clipInfo.Length > 0 ? clipInfo[0].clip.length : 0f;

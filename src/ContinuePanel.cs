@@ -29,8 +29,8 @@ public class ContinuePanel : MonoBehaviour
 		{
 			time = time - Time.deltaTime;
 			// Keeps the fill within 0..1 when a frame's delta overshoots.
-			time = Mathf.Clamp(time, 0f, (float)this.duration);
-			float percent = (float)time / (float)this.duration;
+			time = Mathf.Clamp(time, 0f, this.duration);
+			float percent = time / this.duration;
 			this.loadingBar.fillAmount = percent;
 			// Rounds up: 4.2 seconds left shows 5, and 0 shows only once time is gone.
 			int countdownNum = Mathf.CeilToInt(time);

@@ -86,7 +86,7 @@ public class LevelProgressionManager : Singleton<LevelProgressionManager>
     {
         get
         {
-            return (StatisticsRepository.Instance.TotalPoints - PreviousGoal) / ((float)CurrentLevel * (float)levelGoal);
+            return (StatisticsRepository.Instance.TotalPoints - PreviousGoal) / ((float)CurrentLevel * levelGoal);
         }
     }
 }

@@ -31,8 +31,7 @@ public class BoostManager : MonoBehaviour
         {
             foreach (GameObject boostPrefab in boostPrefabs)
             {
-                // Subtracting (0, 0, -5) gives (0, 0, 5).
-                boostPrefab.transform.position = Vector3.zero - new Vector3(0f, 0f, -5f);
+                boostPrefab.transform.position = new Vector3(0f, 0f, 5f);
                 boostPrefab.GetComponent<Boost>().Reset();
                 boostPrefab.SetActive(false);
             }

@@ -30,7 +30,7 @@ public class CrystalManager : MonoBehaviour
         {
             foreach (GameObject crystalPrefab in crystalPrefabs)
             {
-                crystalPrefab.transform.position = Vector3.zero - new Vector3(0f, 0f, -5f);
+                crystalPrefab.transform.position = new Vector3(0f, 0f, 5f);
                 crystalPrefab.GetComponent<Crystal>().Reset();
                 crystalPrefab.SetActive(false);
             }

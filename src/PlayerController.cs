@@ -825,7 +825,7 @@ public class PlayerController : MonoBehaviour
         rigidBody.useGravity = false;
 
         // The spawn point sits 0.78 units behind the origin on Z.
-        tr.position = Vector3.zero - new Vector3(0f, 0f, 0.78f);
+        tr.position = new Vector3(0f, 0f, -0.78f);
         tr.rotation = Quaternion.Euler(Vector3.zero);
 
         if (planeChild)

@@ -55,7 +55,7 @@ public class Items : MonoBehaviour
                         }
                         // Set after Owned, whose setter turns Buy back on.
                         items.OriginalSkinColorwayID = item.originalSkinColorwayID;
-                        items.New = SpinAceManager.PlayerSave.newItems.Contains(items.ItemID) ? true : false;
+                        items.New = SpinAceManager.PlayerSave.newItems.Contains(items.ItemID);
                         items.Sprite = item.image;
                         allShownItems.Add(items);
                     }

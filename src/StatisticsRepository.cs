@@ -80,7 +80,7 @@ public class StatisticsRepository : Singleton<StatisticsRepository> {
 	private void CheckAchievementItems() {
 		foreach (var item in SpinAceManager.AvatarManager.avatarItems) {
 			if (item.achievement) {
-				var unlocked = item.achievement.Unlocked;
+				_ = item.achievement.Unlocked;
 			}
 		}
 	}

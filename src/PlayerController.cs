@@ -43,7 +43,7 @@ public class PlayerController : MonoBehaviour
 
     Swipe swipeControls;
     public Rigidbody rigidBody;
-    Vector3 startRotPos, finishRotPos, startCamRotPos, finishCamRotPos, m1, m2, m3, m4, localForward;
+    Vector3 startRotPos, finishRotPos, startCamRotPos, finishCamRotPos, playerFirstLeg, playerSecondLeg, cameraFirstLeg, cameraSecondLeg, localForward;
     public Vector3 secondChancePosition;
     public Vector3 secondChanceRotation;
     Rotator rotatorComponent;
@@ -334,49 +334,49 @@ public class PlayerController : MonoBehaviour
                         {
                             if (rotatorComponent.direction == RotatorDirection.Left)
                             {
-                                m1 = Vector3.Lerp(startRotPos, startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                                m2 = Vector3.Lerp(startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
+                                playerFirstLeg = Vector3.Lerp(startRotPos, startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                                playerSecondLeg = Vector3.Lerp(startRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
 
-                                m3 = Vector3.Lerp(startCamRotPos, startCamRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                                m4 = Vector3.Lerp(startCamRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
+                                cameraFirstLeg = Vector3.Lerp(startCamRotPos, startCamRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                                cameraSecondLeg = Vector3.Lerp(startCamRotPos + Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
                             }
                             else if (rotatorComponent.direction == RotatorDirection.Right)
                             {
-                                m1 = Vector3.Lerp(startRotPos, startRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                                m2 = Vector3.Lerp(startRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
+                                playerFirstLeg = Vector3.Lerp(startRotPos, startRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                                playerSecondLeg = Vector3.Lerp(startRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
 
-                                m3 = Vector3.Lerp(startCamRotPos, startCamRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                                m4 = Vector3.Lerp(startCamRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
+                                cameraFirstLeg = Vector3.Lerp(startCamRotPos, startCamRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                                cameraSecondLeg = Vector3.Lerp(startCamRotPos - Vector3.right * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
                             }
                         }
                         else
                         {
                             // Climbs and dives bend through a point half an obstacle length back
                             // along localForward, rather than a sideways point.
-                            m1 = Vector3.Lerp(startRotPos, startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
-                            m2 = Vector3.Lerp(startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishRotPos, t);
+                            playerFirstLeg = Vector3.Lerp(startRotPos, startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
+                            playerSecondLeg = Vector3.Lerp(startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishRotPos, t);
 
-                            m3 = Vector3.Lerp(startCamRotPos, startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
-                            m4 = Vector3.Lerp(startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishCamRotPos, t);
+                            cameraFirstLeg = Vector3.Lerp(startCamRotPos, startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
+                            cameraSecondLeg = Vector3.Lerp(startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishCamRotPos, t);
                         }
                     }
                     else
                     {
                         if (rotateDirectionY == RotatorDirection.Forward)
                         {
-                            m1 = Vector3.Lerp(startRotPos, startRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                            m2 = Vector3.Lerp(startRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
+                            playerFirstLeg = Vector3.Lerp(startRotPos, startRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                            playerSecondLeg = Vector3.Lerp(startRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), finishRotPos, t);
 
-                            m3 = Vector3.Lerp(startCamRotPos, startCamRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), t);
-                            m4 = Vector3.Lerp(startCamRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
+                            cameraFirstLeg = Vector3.Lerp(startCamRotPos, startCamRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), t);
+                            cameraSecondLeg = Vector3.Lerp(startCamRotPos + Vector3.forward * (SpinAceManager.ObstacleManager.obstacleLength), finishCamRotPos, t);
                         }
                         else
                         {
-                            m1 = Vector3.Lerp(startRotPos, startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
-                            m2 = Vector3.Lerp(startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishRotPos, t);
+                            playerFirstLeg = Vector3.Lerp(startRotPos, startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
+                            playerSecondLeg = Vector3.Lerp(startRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishRotPos, t);
 
-                            m3 = Vector3.Lerp(startCamRotPos, startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
-                            m4 = Vector3.Lerp(startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishCamRotPos, t);
+                            cameraFirstLeg = Vector3.Lerp(startCamRotPos, startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), t);
+                            cameraSecondLeg = Vector3.Lerp(startCamRotPos - localForward * (SpinAceManager.ObstacleManager.obstacleLength / 2f), finishCamRotPos, t);
                         }
                     }
 
@@ -384,8 +384,8 @@ public class PlayerController : MonoBehaviour
                     // player swings through a corner one obstacle length to the side of the
                     // rotator instead of cutting straight across. The camera follows a parallel
                     // curve.
-                    tr.position = Vector3.Lerp(m1, m2, t);
-                    SpinAceManager.MainCamera.tr.position = Vector3.Lerp(m3, m4, t);
+                    tr.position = Vector3.Lerp(playerFirstLeg, playerSecondLeg, t);
+                    SpinAceManager.MainCamera.tr.position = Vector3.Lerp(cameraFirstLeg, cameraSecondLeg, t);
                     SpinAceManager.MainCamera.DirectionalLightUpdate();
                     CalculateRotation();
                 }
@@ -629,8 +629,8 @@ public class PlayerController : MonoBehaviour
         SpinAceManager.Player.ChangeGameMode(rotatorComponent.nextGameMode);
 
         startCamRotPos = SpinAceManager.MainCamera.tr.position;
-        // The end point sits half a unit past the next obstacle along the new heading. The camera
-        // ends behind it and above it by the fixed offset.
+        // The end point sits half a unit before the next obstacle, on its approach side along the
+        // new heading. The camera ends behind it and above it by the fixed offset.
         finishRotPos = SpinAceManager.ObstacleManager.activeObstacles[nextObstacleID].transform.position + localForward * finishRotPosDistance;
         finishCamRotPos = finishRotPos - localForward * playerCamDistance.z + Vector3.up * playerCamDistance.y;
 
@@ -795,7 +795,7 @@ public class PlayerController : MonoBehaviour
         startCamRotPos = Vector3.zero;
         finishCamRotPos = Vector3.zero;
         finishRot = Quaternion.identity;
-        m1 = m2 = m3 = m4 = Vector3.zero;
+        playerFirstLeg = playerSecondLeg = cameraFirstLeg = cameraSecondLeg = Vector3.zero;
         localForward = Vector3.zero;
 
         lost = false;

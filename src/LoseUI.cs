@@ -96,8 +96,8 @@ public class LoseUI : MonoBehaviour
 
         SpinAceManager.GameState = GameState.Paused;
 
-        // UI countdown is set back to 5 for UX purposes
-        countdownValue = 5;
+        // UI countdown is set back to the full duration for UX purposes
+        countdownValue = duration;
 
         if (countdown)
         {

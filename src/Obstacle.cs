@@ -44,7 +44,7 @@ public class Obstacle : MonoBehaviour
     public bool active;
     private Animator animator;
     private Transform tr;
-    private int percentage;
+    private int chance;
 
     private void Start()
     {
@@ -100,14 +100,14 @@ public class Obstacle : MonoBehaviour
             // Values run 0–9. A 0 or 1 (20%) starts a constant turn now, and a 2 or 3 (20%) allows
             // one random turn after passing; the rest do neither. Rotation flags left from an
             // earlier use are only cleared in OnTriggerEnter.
-            percentage = Random.Range(0, 10);
+            chance = Random.Range(0, 10);
 
-            if (percentage < 2)
+            if (chance < 2)
             {
                 Rotate(true);
             }
 
-            else if (percentage < 4)
+            else if (chance < 4)
             {
                 shouldRotate = true;
             }

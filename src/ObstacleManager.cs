@@ -80,7 +80,7 @@ public class ObstacleManager : MonoBehaviour
     private Rotator rotatorComponent;
     private Vector3 crystalSpawnPos;
     private Vector3 boostSpawnPos;
-    private int percentage;
+    private int chance;
     public void StartGame()
     {
         spawnPos = Vector3.zero;
@@ -634,8 +634,8 @@ public class ObstacleManager : MonoBehaviour
         {
             // Roughly 2 in 10 non-Rotator obstacles get a crystal and 1 in 10 get a boost. Values
             // 2 to 8 spawn nothing.
-            percentage = Random.Range(0, 10);
-            if(percentage < 2)
+            chance = Random.Range(0, 10);
+            if(chance < 2)
             {
                 if(obstacleDirectionX == RotatorDirection.Left || obstacleDirectionX == RotatorDirection.Right)
                 {
@@ -676,7 +676,7 @@ public class ObstacleManager : MonoBehaviour
                 }
                 SpinAceManager.CrystalManager.SpawnCrystal(crystalSpawnPos);
             }
-            else if(percentage == 9)
+            else if(chance == 9)
             {
                 if(obstacleDirectionX == RotatorDirection.Left || obstacleDirectionX == RotatorDirection.Right)
                 {

@@ -20,7 +20,7 @@ public static class Program
         var session = new Session(GameScene.Load(seed), true);
         session.scene.Frame();
         Console.WriteLine(session.Look());
-        Console.WriteLine("Commands: click NAME, hold NAME, release NAME, slide NAME VALUE, swipe DX, wait SECONDS, focus on|off, look, quit");
+        Console.WriteLine("Commands: " + Session.Commands);
         string line;
         while (!session.quit && (line = Console.ReadLine()) != null)
         {

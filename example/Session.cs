@@ -16,6 +16,8 @@ public class Session
     public bool quit;
     readonly bool paced;
 
+    public const string Commands = "click NAME, hold NAME, release NAME, slide NAME VALUE, swipe DX, wait SECONDS, focus on|off, look, quit";
+
     public Session(GameScene scene, bool paced) { this.scene = scene; this.paced = paced; }
 
     /// <summary>Every button in scene order, same names told apart as NAME#2, NAME#3.</summary>
@@ -50,7 +52,7 @@ public class Session
             case "focus": answer = Focus(words); break;
             case "look": return Look();
             case "quit": Quit(); return "saved, bye";
-            default: return $"unknown command '{words[0]}'; commands: click NAME, hold NAME, release NAME, slide NAME VALUE, swipe DX, wait SECONDS, focus on|off, look, quit";
+            default: return $"unknown command '{words[0]}'; commands: {Commands}";
         }
         if (answer != null) return answer;
         var after = Snapshot();

@@ -328,8 +328,8 @@ public class ObstacleManager : MonoBehaviour
                     }
 
                     // Each queued tunnel keeps a list of yaw angles, one per time it is queued.
-                    // Left is -90, Right is +90, anything else is 0. ChangeRotation
-                    // takes them from the front, so the order of this list must match the order of the queue.
+                    // Left is -90, Right is +90, anything else is 0. ChangeRotation takes them
+                    // from the front, so the order of this list must match the order of the queue.
                     switch(lastRotatorDirectionX[1])
                     {
                         case RotatorDirection.Left:{ tunnelsAhead[tunnelsAhead.Count - 1].GetComponent<Tunnel>().spawnRotation.Add(new Vector3(0, -90, 0)); break;}
